@@ -635,7 +635,6 @@ namespace EDRE
         public static extern int EDRE_CalcTCmC(int tctype, int tcuv, int ambientmc);
 		
 	}
-}
 
 // Define a Delegate for EDREInterrupt
 public delegate void EDREInterruptHandler(object sender, int i);
@@ -890,4 +889,5 @@ public class EDREApi : IApiInterface
 
 	// Thread for Interrupt events.
 	private Thread m_Thread;
+}
 }
