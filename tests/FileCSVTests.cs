@@ -3,8 +3,6 @@ using System.IO;
 using FileCSV;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 public class FileCSVTests : IDisposable
 {
 	// FileName's rule cuts a name at its first dot, so the folder's path has none.
