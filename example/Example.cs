@@ -14,7 +14,7 @@ class Example
 	{
 		if (status < 0)
 		{
-			Console.WriteLine("Error " + status + ": " + api.StrError(status).TrimEnd('\0'));
+			Console.WriteLine("Error " + status + ": " + api.StrError(status));
 			Environment.Exit(1);
 		}
 		return status;
@@ -28,7 +28,7 @@ class Example
 		else
 			api.SelectDialog();
 		int channels = Check(api.Query(QUERY.ADNUMCHAN, 0));
-		Console.WriteLine("Board " + api.SerialNumber + ": " + api.StrBoardName().TrimEnd('\0') + ", " + channels + " A/D channels");
+		Console.WriteLine("Board " + api.SerialNumber + ": " + api.StrBoardName() + ", " + channels + " A/D channels");
 
 		Check(api.DAWrite(0, 1000000));
 		Check(api.DAWrite(1, -2500000));

@@ -57,11 +57,10 @@ public class EDRETests
 	public void BoardNameAndErrorText()
 	{
 		string name = Board(0).StrBoardName();
-		Assert.Equal(100, name.Length);
-		Assert.NotEqual("", name.TrimEnd('\0'));
+		Assert.NotEqual("", name);
 		Assert.NotEqual(name, Board(1).StrBoardName());
-		Assert.Equal("Bad serial number", new EDREApi().StrError(ERROR.EDRE_BAD_SN).TrimEnd('\0'));
-		Assert.Equal("OK", new EDREApi().StrError(ERROR.EDRE_OK).TrimEnd('\0'));
+		Assert.Equal("Bad serial number", new EDREApi().StrError(ERROR.EDRE_BAD_SN));
+		Assert.Equal("OK", new EDREApi().StrError(ERROR.EDRE_OK));
 	}
 
 	[Fact]
@@ -247,6 +246,10 @@ public class EDRETests
 		BlockingCollection<int> events = Listen(api);
 		Assert.Equal(ERROR.EDRE_OK, api.IntConfigure(4, 4, 0));
 		Assert.Equal(ERROR.EDRE_OK, api.IntEnable());
+		// Disabling another board's interrupts leaves this board's on.
+		EDREApi other = Board(1);
+		Assert.Equal(ERROR.EDRE_OK, other.IntEnable());
+		Assert.Equal(ERROR.EDRE_OK, other.IntDisable());
 		try
 		{
 			Stream(api, new int[10]);
@@ -275,6 +278,8 @@ public class EDRETests
 		{
 			Assert.Equal(ERROR.EDRE_OK, api.IntDisable());
 		}
+		// The worker doesn't keep the process alive.
+		Assert.True(worker.IsBackground);
 		Assert.True(worker.Join(5000));
 		Assert.Equal(ERROR.EDRE_EVENT_FAILED, Next(events));
 		Assert.Equal(0, events.Count);

@@ -664,35 +664,35 @@ public class EDREApi : IApiInterface
 	public void SelectDialog()
 	{
 		// The dialog is modal. The serial number is taken afterwards no matter how the dialog was
-		// closed.
+		// closed, and the dialog is then disposed.
 		dialog.select selectDialog = new dialog.select();
 		selectDialog.ShowDialog();
 		m_SerialNumber = selectDialog.GetSerialNumber();
+		selectDialog.Dispose();
 	}
 
 	public string StrBoardName()
 	{
-		// The driver writes into this 100-byte buffer. All 100 bytes are converted, so the
-		// returned string is always 100 chars long, with any zero chars after the name kept.
+		// The driver writes into this 100-byte buffer. All 100 bytes are converted, and the
+		// returned string ends before the first zero char.
 		sbyte[] strboardname = new sbyte[100];
 		char[] boardname = new char[100];
 		EDRE.API.EDRE_StrBoardName(m_SerialNumber, strboardname);
 		for (int i=0;i<100;i++)
 			boardname[i] = (char)strboardname[i];    
-		string name = new string(boardname);
+		string name = new string(boardname).Split('\0')[0];
 		return name;
 	}
 
 	public string StrError(int error)
 	{
-		// Same pattern with a 50-byte buffer, so the result is always 50 chars long, zero chars
-		// included.
+		// Same pattern with a 50-byte buffer.
 		sbyte[] strerror = new sbyte[50];
 		char[] errorname = new char[50];
 		EDRE.API.EDRE_StrError(error, strerror);
 		for (int i=0;i<50;i++)
 			errorname[i] = (char)strerror[i];    
-		string name = new string(errorname);
+		string name = new string(errorname).Split('\0')[0];
 		return name;
 	}
 
@@ -832,13 +832,15 @@ public class EDREApi : IApiInterface
 		// and the flag is left unchanged.
 		if (status < 0)
 			return status;
+		// While this board's loop is running, a second call starts no other thread.
+		if (m_ThreadEnable)
+			return status;
 		// The flag is set before the thread starts so the loop's first check already sees true.
-		// Each successful call starts another thread, and nothing here stops a thread left by an
-		// earlier call.
 		m_ThreadEnable = true;
-		// The thread is not marked as background. While the loop is running, it can keep the
-		// process alive after the forms close, until IntDisable releases it.
+		// The thread is marked as background, so it doesn't keep the process alive after the
+		// forms close when IntDisable was never called.
 		this.m_Thread = new Thread(new ThreadStart(EDREProc));
+		this.m_Thread.IsBackground = true;
 		this.m_Thread.Start();
 		return status;
 	}
@@ -856,7 +858,7 @@ public class EDREApi : IApiInterface
 	}
 
 	// Internal helper functions
-	static bool m_ThreadEnable = false;
+	bool m_ThreadEnable = false;
 
 	void EDREProc()
 	{

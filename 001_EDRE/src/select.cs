@@ -26,7 +26,7 @@ namespace dialog
 			{
 				board.SerialNumber = EDRE.API.EDRE_Query(0, EDRE.QUERY.BRDSERIALNO, i);
 				m_SerialNumbers.Add(board.SerialNumber);
-				m_List.Items.Add(board.SerialNumber + "  " + board.StrBoardName().TrimEnd('\0'));
+				m_List.Items.Add(board.SerialNumber + "  " + board.StrBoardName());
 			}
 		}
 
