@@ -1,11 +1,12 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using FileCSV;
 using Xunit;
 
 public class FileCSVTests : IDisposable
 {
-	// FileName's rule cuts a name at its first dot, so the folder's path has none.
 	private readonly string m_Dir = Path.Combine(Path.GetTempPath(), "FileCSVTests" + Guid.NewGuid().ToString("N"));
 
 	public FileCSVTests()
@@ -80,6 +81,30 @@ public class FileCSVTests : IDisposable
 		Assert.Equal("plain.CSV", file.FileName);
 		file.FileName = ".hidden";
 		Assert.Equal(".hidden.CSV", file.FileName);
+		file.FileName = Path.Combine("my.dir", "run.1.txt");
+		Assert.Equal(Path.Combine("my.dir", "run.1.CSV"), file.FileName);
+		file.FileName = Path.Combine("my.dir", "plain");
+		Assert.Equal(Path.Combine("my.dir", "plain.CSV"), file.FileName);
+	}
+
+	[Fact]
+	public void FloatsReadBackUnderACultureWithDecimalCommas()
+	{
+		CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+		Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			float[] rows = { 1.5f, -2.25f };
+			Assert.True(new WriteFile(Name("data")).AddToFile(ref rows, 2, 2));
+			float[] back = new float[2];
+			int size = 1;
+			Assert.True(new ReadFile(Name("data.CSV"), 2).Read(ref back, ref size));
+			Assert.Equal(rows, back);
+		}
+		finally
+		{
+			Thread.CurrentThread.CurrentCulture = culture;
+		}
 	}
 
 	[Fact]
@@ -112,6 +137,19 @@ public class FileCSVTests : IDisposable
 	}
 
 	[Fact]
+	public void ABadRowFailsOnlyItsOwnRead()
+	{
+		File.WriteAllText(Name("data.CSV"), "a,b,\n1,2,\n");
+		ReadFile file = new ReadFile(Name("data.CSV"), 2);
+		int[] buffer = new int[2];
+		int size = 1;
+		Assert.False(file.Read(ref buffer, ref size));
+		Assert.True(file.Read(ref buffer, ref size));
+		Assert.Equal(new[] { 1, 2 }, buffer);
+		file.CloseDataFile();
+	}
+
+	[Fact]
 	public void ReadNeedsFileNameAndChannels()
 	{
 		File.WriteAllText(Name("data.CSV"), "1,2,\n");
@@ -124,6 +162,10 @@ public class FileCSVTests : IDisposable
 		file.Channels = 2;
 		Assert.True(file.Read(ref buffer, ref size));
 		Assert.Equal(new[] { 1, 2 }, buffer);
+		File.WriteAllText(Name("other.CSV"), "3,4,\n");
+		file.FileName = Name("other.CSV");
+		Assert.True(file.Read(ref buffer, ref size));
+		Assert.Equal(new[] { 3, 4 }, buffer);
 		file.CloseDataFile();
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Windows.Forms;
 namespace FileCSV
@@ -54,7 +55,7 @@ namespace FileCSV
             {
                 m_Info.filename = dlg.FileName;
                 m_Info.file = true;
-                m_Info.open = false;
+                CloseDataFile();
                 return true;
             }
             return false;
@@ -69,6 +70,7 @@ namespace FileCSV
                 m_Info.file = true;
                 m_Info.pos = 0;
                 m_Info.filename = value;
+                CloseDataFile();
             }
             get
             {
@@ -108,8 +110,8 @@ namespace FileCSV
                 return false;
             bufpos = 0;
             endpos = (m_Info.pos + (ulong)size);
-            // The file is opened once and then stays open between calls; the FileName and Channels
-            // setters reset pos but do not reopen the reader.
+            // The file is opened once and then stays open between calls; the Channels setter resets
+            // pos but does not reopen the reader, and the FileName setter closes it.
             if (!m_Info.open)
             {
                 if (!OpenTextFile())
@@ -140,10 +142,11 @@ namespace FileCSV
                                 buffer[bufpos++] = 0;
                             else
                             {
-                                // The value is cast to int, which drops the fraction, so 2.7
-                                // becomes 2; text that isn't a number throws and lands in the
-                                // catch below.
-                                buffer[bufpos++] = (int)Convert.ToDouble(str.Substring(reign, pos - reign));
+                                // The value is read with a dot as the decimal separator, as
+                                // WriteFile writes it, and cast to int, which drops the fraction,
+                                // so 2.7 becomes 2; text that isn't a number throws and lands in
+                                // the catch below.
+                                buffer[bufpos++] = (int)Convert.ToDouble(str.Substring(reign, pos - reign), CultureInfo.InvariantCulture);
                                 reign = pos + 1;
                             }
                         }
@@ -164,11 +167,9 @@ namespace FileCSV
             }
             catch
             {
-                // Any failure, including a buffer too small or a bad number, closes the reader, so
-                // the next Read opens the file again from its first line while pos keeps its
-                // count.
-                m_Info.open = false;
-                sr.Close();
+                // Any failure, including a buffer too small or a bad number, returns false; the
+                // reader stays open after the row that failed, so the next Read goes on from the
+                // row after it.
                 return false;
             }
             return true;
@@ -211,7 +212,7 @@ namespace FileCSV
                             {
                                 // Same parsing as the int version, but the value is kept as a
                                 // float, so fractions are not lost.
-                                buffer[bufpos++] = (float)Convert.ToDouble(str.Substring(reign, pos - reign));
+                                buffer[bufpos++] = (float)Convert.ToDouble(str.Substring(reign, pos - reign), CultureInfo.InvariantCulture);
                                 reign = pos + 1;
                             }
                         }
@@ -227,8 +228,6 @@ namespace FileCSV
             }
             catch
             {
-                m_Info.open = false;
-                sr.Close();
                 return false;
             }
             return true;

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 namespace FileCSV
 {
@@ -151,14 +152,16 @@ namespace FileCSV
                             TimeNow = System.DateTime.Now;
                             sw.Write(TimeNow.ToString() + ',');
                         }
+                        // Floats are written with a dot as the decimal separator whatever the
+                        // culture, so a comma only ever ends a field.
                         if (m_Info.channelcount < (channels - 1))
                         {
-                            sw.Write((buffer[i]).ToString() + ',');
+                            sw.Write((buffer[i]).ToString(CultureInfo.InvariantCulture) + ',');
                             m_Info.channelcount++;
                         }
                         else
                         {
-                            sw.WriteLine((buffer[i]).ToString() + ',');
+                            sw.WriteLine((buffer[i]).ToString(CultureInfo.InvariantCulture) + ',');
                             m_Info.channelcount = 0;
                         }
                     }
@@ -178,11 +181,12 @@ namespace FileCSV
             char[] dot = ".".ToCharArray();
             string b = ".CSV";
             // The last character is left out of the search, so a name ending in a dot keeps that
-            // dot. The extension always becomes ".CSV", so "data.txt" becomes "data.CSV".
-            int index = name.IndexOfAny(dot, 0, name.Length - 1);
-            // A name with no dot, or one starting with a dot, keeps the whole text and has ".CSV"
-            // added, so ".hidden" becomes ".hidden.CSV".
-            if (index <= 0)
+            // dot. The extension always becomes ".CSV", so "data.txt" becomes "data.CSV"; only the
+            // file name's last dot counts, so "my.dir/run.1.txt" becomes "my.dir/run.1.CSV".
+            int index = name.Substring(0, name.Length - 1).LastIndexOfAny(dot);
+            // A file name with no dot, or one starting with a dot, keeps the whole text and has
+            // ".CSV" added, so ".hidden" becomes ".hidden.CSV".
+            if (index <= name.LastIndexOfAny("\\/".ToCharArray()) + 1)
                 index = name.Length;
             name = name.Substring(0, index) + b;
         }
