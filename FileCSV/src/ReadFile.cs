@@ -126,16 +126,16 @@ namespace FileCSV
                 {
                     if ((str = sr.ReadLine()) != null)
                     {
-                        int gap = 0;
+                        int remaining = 0;
                         int pos = 0;
-                        int reign = 0;
+                        int start = 0;
                         for (int j = 0; j < m_Info.channels; j++)
                         {
-                            // Searching only from reign on walks the line one field at a time; for
+                            // Searching only from start on walks the line one field at a time; for
                             // "1.5,2,3," with two channels, the values 1 and 2 are taken and the
                             // rest of the line is ignored.
-                            gap = str.Length - reign;
-                            pos = str.IndexOf(",", reign, gap);
+                            remaining = str.Length - start;
+                            pos = str.IndexOf(",", start, remaining);
                             // A field with no comma after it is stored as zero, so a row with
                             // fewer fields than channels is padded with zeros instead of failing.
                             if (pos == -1)
@@ -146,8 +146,8 @@ namespace FileCSV
                                 // WriteFile writes it, and cast to int, which drops the fraction,
                                 // so 2.7 becomes 2; text that isn't a number throws and lands in
                                 // the catch below.
-                                buffer[bufpos++] = (int)Convert.ToDouble(str.Substring(reign, pos - reign), CultureInfo.InvariantCulture);
-                                reign = pos + 1;
+                                buffer[bufpos++] = (int)Convert.ToDouble(str.Substring(start, pos - start), CultureInfo.InvariantCulture);
+                                start = pos + 1;
                             }
                         }
                     }
@@ -199,21 +199,21 @@ namespace FileCSV
                 {
                     if ((str = sr.ReadLine()) != null)
                     {
-                        int gap = 0;
+                        int remaining = 0;
                         int pos = 0;
-                        int reign = 0;
+                        int start = 0;
                         for (int j = 0; j < m_Info.channels; j++)
                         {
-                            gap = str.Length - reign;
-                            pos = str.IndexOf(",", reign, gap);
+                            remaining = str.Length - start;
+                            pos = str.IndexOf(",", start, remaining);
                             if (pos == -1)
                                 buffer[bufpos++] = 0;
                             else
                             {
                                 // Same parsing as the int version, but the value is kept as a
                                 // float, so fractions are not lost.
-                                buffer[bufpos++] = (float)Convert.ToDouble(str.Substring(reign, pos - reign), CultureInfo.InvariantCulture);
-                                reign = pos + 1;
+                                buffer[bufpos++] = (float)Convert.ToDouble(str.Substring(start, pos - start), CultureInfo.InvariantCulture);
+                                start = pos + 1;
                             }
                         }
                     }

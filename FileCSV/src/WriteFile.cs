@@ -179,7 +179,7 @@ namespace FileCSV
         private void CheckFilename(ref string name)
         {
             char[] dot = ".".ToCharArray();
-            string b = ".CSV";
+            string extension = ".CSV";
             // The last character is left out of the search, so a name ending in a dot keeps that
             // dot. The extension always becomes ".CSV", so "data.txt" becomes "data.CSV"; only the
             // file name's last dot counts, so "my.dir/run.1.txt" becomes "my.dir/run.1.CSV".
@@ -188,7 +188,7 @@ namespace FileCSV
             // ".CSV" added, so ".hidden" becomes ".hidden.CSV".
             if (index <= name.LastIndexOfAny("\\/".ToCharArray()) + 1)
                 index = name.Length;
-            name = name.Substring(0, index) + b;
+            name = name.Substring(0, index) + extension;
         }
         #endregion
 
