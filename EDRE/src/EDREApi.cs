@@ -680,8 +680,7 @@ public class EDREApi : IApiInterface
 		EDRE.API.EDRE_StrBoardName(m_SerialNumber, strboardname);
 		for (int i=0;i<100;i++)
 			boardname[i] = (char)strboardname[i];    
-		string name = new string(boardname).Split('\0')[0];
-		return name;
+		return new string(boardname).Split('\0')[0];
 	}
 
 	public string StrError(int error)
@@ -692,8 +691,7 @@ public class EDREApi : IApiInterface
 		EDRE.API.EDRE_StrError(error, strerror);
 		for (int i=0;i<50;i++)
 			errorname[i] = (char)strerror[i];    
-		string name = new string(errorname).Split('\0')[0];
-		return name;
+		return new string(errorname).Split('\0')[0];
 	}
 
 	/// <summary>

@@ -140,7 +140,6 @@ namespace FileCSV
                 }
                 using (sw = File.AppendText(m_Info.filename))
                 {
-                    DateTime TimeNow;
                     for (ulong i = 0; i < size; i++)
                     {
                         // The timestamp is written before every value, not once per row, so each
@@ -149,8 +148,7 @@ namespace FileCSV
                         {
                             // DateTime.ToString uses the current culture, so the format, and
                             // whether it holds commas, depends on machine settings.
-                            TimeNow = System.DateTime.Now;
-                            sw.Write(TimeNow.ToString() + ',');
+                            sw.Write(DateTime.Now.ToString() + ',');
                         }
                         // Floats are written with a dot as the decimal separator whatever the
                         // culture, so a comma only ever ends a field.
